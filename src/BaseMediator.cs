@@ -19,6 +19,7 @@ public class BaseMediator : Mediator
         if (proxy == null)
         {
             proxy = new AppProxy(AppProxy.PROXY_NAME);
+            Facade.RegisterProxy(proxy);
         }
 
         _postInit();

@@ -257,10 +257,10 @@ public class VideoUI : BaseViewComponent {
 			string secondsString = "";
 
 			//Update the seconds remaining 
-			if(_secondsRemaining > 10)
+			if(_secondsRemaining >= 10)
 			{
-				// Values from 10 to 59 read as 0:10–0:59. At exactly 10 the other branch gives
-				// "0:010".
+				// Values from 10 to 59, 10 itself included, read as 0:10–0:59; lower values get
+				// a leading zero in the other branch.
 				secondsString = "0:" + (int)_secondsRemaining;
 			}
 			else

@@ -1,0 +1,42 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The rules of the start-up downloads (job 3) that the other jobs rest on.</summary>
+public class DownloadTests
+{
+    [Fact]
+    public void AHigherManifestVersionDownloadsEverythingAgain()
+    {
+        using VideoServer server = Play.ServeCopy(out string root);
+        Play.Start(server: server);
+        Assert.True(Play.Until(() => Play.Find<HomeView>() != null));
+        Assert.Equal(1, PlayerPrefs.GetInt(GameConstants.VIDEO_MANIFEST_VER_KEY));
+
+        string manifest = Path.Combine(root, "videos", "video_manifest_jul19.json");
+        File.WriteAllText(manifest, File.ReadAllText(manifest).Replace("\"version\": 1", "\"version\": 2"));
+        int requests = server.Requests.Count;
+        Play.Start(newDevice: false, server: server);
+        Assert.True(Play.Until(() => Play.Find<HomeView>() != null));
+
+        Assert.Equal(4, server.Requests.Count - requests);
+        Assert.Equal(2, PlayerPrefs.GetInt(GameConstants.VIDEO_MANIFEST_VER_KEY));
+        Assert.True(URLVideoManager.instance.fileTracker.checkIfFileComplete("watcher1.png"));
+    }
+
+    [Fact]
+    public void AMissingFileEndsCancelledAndLeavesNoFileBehind()
+    {
+        using VideoServer server = Play.ServeCopy(out string root);
+        File.Delete(Path.Combine(root, "videos", "watchers", "thumbs", "watcher2.png"));
+        Play.Start(server: server);
+
+        Assert.True(Play.Until(() => Play.Find<HomeView>() != null));
+        Assert.Contains("/videos/watchers/thumbs/watcher2.png", server.Requests);
+        Assert.False(File.Exists(Play.DataFile("watcher2.png")));
+        Assert.False(URLVideoManager.instance.fileTracker.checkIfFileComplete("watcher2.png"));
+        Assert.True(URLVideoManager.instance.fileTracker.checkIfFileComplete("watcher1.png"));
+        Assert.False(URLVideoManager.instance.isDownloading);
+    }
+}
