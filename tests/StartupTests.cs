@@ -23,34 +23,35 @@ public class StartupTests
         Assert.Equal(Ease.InOutCubic, DOTween.defaultEaseType);
     }
 
-    [Fact]
-    public void AndroidDeviceSetsLargeScreenAndLowEndFromItsMetrics()
+    static void startAndroid(float dpi, int width, int height, int megahertz)
     {
         Play.Start(device: () =>
         {
             Application.platform = RuntimePlatform.Android;
             SystemInfo.deviceType = DeviceType.Handheld;
-            Screen.dpi = 160;
-            Screen.width = 1280;
-            Screen.height = 800;
-            SystemInfo.processorFrequency = 1500;
+            Screen.dpi = dpi;
+            Screen.width = width;
+            Screen.height = height;
+            SystemInfo.processorFrequency = megahertz;
         });
         Play.For(0.5f);
+    }
+
+    [Fact]
+    public void AndroidDeviceSetsLargeScreenAndLowEndFromItsMetrics()
+    {
+        // A tablet: 1280 by 800 px at 160 dpi is 8 by 5 in; below 2000 MHz is low-end.
+        startAndroid(160, 1280, 800, 1500);
         Assert.False(GlobalAppVariables.s_IsRetina);
         Assert.True(GlobalAppVariables.s_HasLargeScreen);
         Assert.True(GlobalAppVariables.s_AndroidLowDPIDevice);
+        // A low-end device takes the manifest's low-resolution videos.
+        Assert.True(Play.Until(() => Play.Find<HomeView>() != null));
+        Facade.Instance.SendNotification("player1Selected");
+        Assert.Equal("player1_low.mp4", ((AppProxy)Facade.Instance.RetrieveProxy(AppProxy.PROXY_NAME)).getTargetVideo());
 
         // A phone: 1080 px at 440 dpi is under 5 in wide; a fast processor is not low-end.
-        Play.Start(device: () =>
-        {
-            Application.platform = RuntimePlatform.Android;
-            SystemInfo.deviceType = DeviceType.Handheld;
-            Screen.dpi = 440;
-            Screen.width = 1080;
-            Screen.height = 1920;
-            SystemInfo.processorFrequency = 2400;
-        });
-        Play.For(0.5f);
+        startAndroid(440, 1080, 1920, 2400);
         Assert.True(GlobalAppVariables.s_IsRetina);
         Assert.False(GlobalAppVariables.s_HasLargeScreen);
         Assert.False(GlobalAppVariables.s_AndroidLowDPIDevice);
