@@ -11,15 +11,12 @@ public delegate void UnityAction();
 public delegate void UnityAction<T0>(T0 arg0);
 public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-// A listener as the inspector stores it: a method name on a target object, with an optional
-// bound argument.
+// A listener as the inspector stores it: a method name on a target object.
 [Serializable]
 public class PersistentCall
 {
     public Object target;
     public string methodName;
-    public bool hasArgument;
-    public object argument;
 }
 
 [Serializable]
@@ -33,17 +30,13 @@ public abstract class UnityEventBase
     public void AddPersistentListener(Object target, string methodName) =>
         _persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
 
-    // The same with an argument bound in the inspector (passed instead of the event's).
-    public void AddPersistentListener(Object target, string methodName, object argument) =>
-        _persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, hasArgument = true, argument = argument });
-
     protected void InvokePersistent(params object[] args)
     {
         foreach (PersistentCall call in _persistentCalls.ToArray())
         {
             if (call.target == null)
                 continue;
-            object[] pass = call.hasArgument ? new[] { call.argument } : args;
+            object[] pass = args;
             Type type = call.target.GetType();
             MethodInfo method = Engine.FindMethod(type, call.methodName, pass.Length) ?? Engine.FindMethod(type, call.methodName, 0);
             if (method == null)
@@ -69,7 +62,6 @@ public class UnityEvent : UnityEventBase
     [NonSerialized] private readonly List<UnityAction> _calls = new List<UnityAction>();
 
     public void AddListener(UnityAction call) => _calls.Add(call);
-    public void RemoveListener(UnityAction call) => _calls.Remove(call);
 
     public void Invoke()
     {
@@ -85,7 +77,6 @@ public class UnityEvent<T0> : UnityEventBase
     [NonSerialized] private readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
 
     public void AddListener(UnityAction<T0> call) => _calls.Add(call);
-    public void RemoveListener(UnityAction<T0> call) => _calls.Remove(call);
 
     public void Invoke(T0 arg0)
     {
@@ -101,7 +92,6 @@ public class UnityEvent<T0, T1> : UnityEventBase
     [NonSerialized] private readonly List<UnityAction<T0, T1>> _calls = new List<UnityAction<T0, T1>>();
 
     public void AddListener(UnityAction<T0, T1> call) => _calls.Add(call);
-    public void RemoveListener(UnityAction<T0, T1> call) => _calls.Remove(call);
 
     public void Invoke(T0 arg0, T1 arg1)
     {

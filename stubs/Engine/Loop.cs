@@ -29,7 +29,7 @@ public static class Engine
     private static readonly Dictionary<(Type, string, int), MethodInfo> _methods = new Dictionary<(Type, string, int), MethodInfo>();
     private static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
     private static LoopContext _context = new LoopContext();
-    private static int _suspend, _sceneToLoad = -1, _activeScene = -1;
+    private static int _suspend, _sceneToLoad = -1;
     private static bool _sceneLoadedBefore;
     internal static int frameCount;
     internal static double time;
@@ -114,7 +114,7 @@ public static class Engine
         _invokes.Clear(); _coroutines.Clear(); _toDestroy.Clear(); exceptions.Clear();
         _context = new LoopContext();
         _suspend = frameCount = 0;
-        _sceneToLoad = _activeScene = -1;
+        _sceneToLoad = -1;
         _sceneLoadedBefore = false;
         time = deltaTime = 0;
         Input.heldKeys.Clear();
@@ -498,7 +498,6 @@ public static class Engine
             Debug.LogError("Scene '" + name + "' couldn't be loaded: it is not in the build settings.");
     }
 
-    internal static Scene ActiveScene => _activeScene < 0 ? new Scene("", -1) : new Scene(_scenes[_activeScene].name, _activeScene);
 
     private static void LoadPendingScene()
     {
@@ -507,7 +506,6 @@ public static class Engine
         foreach (GameObject g in Roots.ToArray())
             if (!g._destroyed && !g._keep)
                 DestroyTree(g);
-        _activeScene = index;
         Deferred(_scenes[index].build);
         Debug.Log("Loaded scene " + index + " " + _scenes[index].name);
         // As in the engine, the first scene the program loads gets no OnLevelWasLoaded.

@@ -2,17 +2,9 @@
 // Scenes: loaded by the loop (Loop.cs) at the start of the next frame.
 namespace UnityEngine.SceneManagement;
 
-public struct Scene
-{
-    public Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
-    public string name { get; }
-    public int buildIndex { get; }
-}
-
 // A load happens at the start of the next frame.
 public static class SceneManager
 {
     public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);
     public static void LoadScene(int sceneBuildIndex) => Engine.RequestScene(sceneBuildIndex);
-    public static Scene GetActiveScene() => Engine.ActiveScene;
 }

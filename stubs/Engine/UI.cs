@@ -38,10 +38,6 @@ public class Selectable : UIBehaviour
 
 public class Button : Selectable
 {
-    [Serializable]
-    public class ButtonClickedEvent : UnityEvent { }
-
-    public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 }
 
 public class Scrollbar : Selectable

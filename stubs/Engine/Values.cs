@@ -162,9 +162,7 @@ public static class Mathf
 
 public static class Random
 {
-    private static System.Random _random = new System.Random();
-
-    public static void InitState(int seed) { _random = new System.Random(seed); }
+    private static readonly System.Random _random = new System.Random();
 
     // 0 to 1, both ends included.
     private static float value => _random.Next(0, (1 << 24) + 1) / (float)(1 << 24);

@@ -52,7 +52,6 @@ namespace RenderHeads.Media.AVProVideo
         /// <summary>The resolved path or URL of the open video; null when none is open.</summary>
         public string VideoOpened { get; private set; }
         public bool IsPlaying { get; private set; }
-        public bool IsPaused { get; private set; }
         public bool IsMuted { get; private set; }
 
         public MediaPlayerControl Control => new MediaPlayerControl(this);
@@ -73,7 +72,6 @@ namespace RenderHeads.Media.AVProVideo
             m_VideoPath = path;
             VideoOpened = Resolve(location, path);
             IsPlaying = false;
-            IsPaused = false;
             _started = false;
             _startedPending = false;
             _timeMs = 0f;
@@ -89,7 +87,6 @@ namespace RenderHeads.Media.AVProVideo
             if (_timeMs >= durationMs)
                 _timeMs = 0f;
             IsPlaying = true;
-            IsPaused = false;
             if (!_started)
             {
                 _started = true;
@@ -102,13 +99,11 @@ namespace RenderHeads.Media.AVProVideo
             if (VideoOpened == null)
                 return;
             IsPlaying = false;
-            IsPaused = true;
         }
 
         public void Stop()
         {
             IsPlaying = false;
-            IsPaused = false;
         }
 
         public void Rewind(bool pause)
