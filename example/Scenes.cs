@@ -94,7 +94,6 @@ public static class Scenes
         HomeView home = ui<HomeView>("Home", views, typeof(CanvasGroup));
         home.watcherBtn = rect("WatcherButton", home.transform, typeof(CanvasGroup));
         home.playerBtn = rect("PlayerButton", home.transform, typeof(CanvasGroup));
-        rect("AboutButton", home.transform);
     }
 
     static void buildAboutView(Transform views)
@@ -186,7 +185,6 @@ public static class Scenes
 
         view.secondDisplayGroup = hiddenGroup("SecondDisplay", view.transform);
         ui<Text>("PlayerName", view.secondDisplayGroup.transform);
-        ui<Button>("360Btn", view.secondDisplayGroup.transform);
         ui<Button>("VRBtn", view.secondDisplayGroup.transform);
         ui<Text>("NoTablets", view.secondDisplayGroup.transform);
 
@@ -195,7 +193,6 @@ public static class Scenes
         view.downloadPercentRing = ui<Image>("Ring", view.waitingForDownload.transform);
         view.downloadPercentRing.fillAmount = 0;
         view.downloadPercentLabel = ui<Text>("Percent", view.waitingForDownload.transform);
-        ui<Button>("CancelButton", view.waitingForDownload.transform);
     }
 
     static RectTransform playerDisplay(string name, Transform parent)

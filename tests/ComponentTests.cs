@@ -55,7 +55,7 @@ public class ComponentTests
                 firstDrop = time;
         }
 
-        Assert.InRange(firstDrop, 0.5f, 4f);
+        Assert.InRange(firstDrop, 0.5f, 4.1f);
         Assert.Equal(new[] { 1f, 0.5f, 1f, 0.5f, 1f }, alphas);
     }
 

@@ -241,8 +241,7 @@ public static class Engine
         return list;
     }
 
-    // The object and its active descendants, depth-first, a parent before its children.
-    // The object itself, whatever its active state, then its active descendants.
+    // The object itself, whatever its active state, then its active descendants, depth-first.
     internal static IEnumerable<T> Descend<T>(GameObject go) =>
         go._components.OfType<T>().Concat(go._transform._children
             .Where(t => t._gameObject.activeInHierarchy).SelectMany(t => Descend<T>(t._gameObject)));
