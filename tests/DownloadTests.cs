@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The rules of the start-up downloads (job 3) that the other jobs rest on.</summary>
-public class DownloadTests
+public class DownloadTests : GameTest
 {
     [Fact]
     public void AHigherManifestVersionDownloadsEverythingAgain()

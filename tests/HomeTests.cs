@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Jobs 5 to 8: the home menu, the About screen, the poster carousel and the trailer.</summary>
-public class HomeTests
+public class HomeTests : GameTest
 {
     static bool near(float value, float target)
     {

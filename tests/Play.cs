@@ -136,3 +136,12 @@ public static class Play
         return new VideoServer(root);
     }
 }
+
+/// <summary>The base of the test classes: a test also fails when the program threw on the loop.</summary>
+public abstract class GameTest : IDisposable
+{
+    public void Dispose()
+    {
+        Assert.Empty(Engine.exceptions);
+    }
+}

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Job 9: choosing a player, downloading its video and loading the video scene.</summary>
-public class PlayerTests
+public class PlayerTests : GameTest
 {
     public static PlayerSelectionView OpenPlayerSelection()
     {

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Jobs 1 to 4: start-up, the connection test, the start-up downloads and scene loads.</summary>
-public class StartupTests
+public class StartupTests : GameTest
 {
     [Fact]
     public void StartReachesTheHomeSceneWithHomeInFocus()

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Job 11: the grid of watcher videos and the watcher-video player.</summary>
-public class WatcherTests
+public class WatcherTests : GameTest
 {
     [Fact]
     public void TheGridShowsTheVideosAndATapStreamsOneThatPausesAndStops()
