@@ -44,7 +44,7 @@ namespace RenderHeads.Media.AVProVideo
 
         // Plain value fields only, so a copied component shares nothing with its original.
         private OpenStage _stage;
-        private bool _started;
+        private bool _playStarted;
         private bool _startedPending;
         private float _timeMs;
         private int _openFrame;
@@ -72,7 +72,7 @@ namespace RenderHeads.Media.AVProVideo
             m_VideoPath = path;
             VideoOpened = Resolve(location, path);
             IsPlaying = false;
-            _started = false;
+            _playStarted = false;
             _startedPending = false;
             _timeMs = 0f;
             _openFrame = Time.frameCount;
@@ -87,9 +87,9 @@ namespace RenderHeads.Media.AVProVideo
             if (_timeMs >= durationMs)
                 _timeMs = 0f;
             IsPlaying = true;
-            if (!_started)
+            if (!_playStarted)
             {
-                _started = true;
+                _playStarted = true;
                 _startedPending = true;
             }
         }
