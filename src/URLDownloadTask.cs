@@ -21,7 +21,6 @@ public class URLDownloadTask
     protected float _mbReceived;
     protected float _totalSizeInMb;
 
-    protected URLVideoManager _manager;
     protected AsyncCompletedEventHandler _onComplete;
     protected WebClient _client;
 
@@ -32,7 +31,6 @@ public class URLDownloadTask
         _url = url;
         _fileName = fileName;
         _trackCompletion = trackCompletion;
-        _manager = manager;
         _onComplete = onComplete;
 
         // Stored with '%' written as 'X', the name URLVideoManager.checkFileExistsAndComplete

@@ -8,7 +8,6 @@ public class VideoData
 {
     public static string s_ROOTURL;
 
-    protected string _title;
     protected string _videoFolder;
     protected string _thumbFolder;
     protected string _videoFile;
@@ -20,7 +19,6 @@ public class VideoData
 
     public VideoData(JSONNode node)
     {
-        _title = _readString(node, JSONKeys.VIDEO_TITLE);
         _videoFolder = _readString(node, JSONKeys.VIDEO_FOLDER);
         _thumbFolder = _readString(node, JSONKeys.VIDEO_THUMB_FOLDER);
         _videoFile = _readString(node, JSONKeys.VIDEO_FILE);
