@@ -111,7 +111,8 @@ public static class Scenes
         TextMeshProUGUI filmText = ui<TextMeshProUGUI>("FilmText", film);
         filmText.rectTransform().sizeDelta = new Vector2(1000, 1600);
         filmText.text = "A film about a game of dares.\n"
-            + "Rated by the <link=\"mpaa\">rating board</link>. See <link=\"ratings\">ratings</link>.\n"
+            + "Rated by the <link=\"mpaa\">rating board</link>.\n"
+            + "See <link=\"ratings\">ratings</link>.\n"
             + "A <link=\"parental\">parental guide</link> is online.\n"
             + "<link=\"privacy\">Privacy policy</link>\n"
             + "<link=\"terms\">Terms of use</link>";

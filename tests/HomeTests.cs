@@ -118,8 +118,8 @@ public class HomeTests : GameTest
 
         about.onPointerClick(tapOnLine(0));
         Assert.Empty(Application.openedURLs);
-        about.onPointerClick(tapOnLine(3));
-        Assert.Equal(new[] { "http://www.studio.example/corporate/privacy/" }, Application.openedURLs);
+        about.onPointerClick(tapOnLine(2));
+        Assert.Equal(new[] { "http://filmratings.com/" }, Application.openedURLs);
     }
 
     [Fact]
