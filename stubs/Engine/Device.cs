@@ -8,13 +8,13 @@ using System.Text.Json;
 
 namespace UnityEngine;
 
-public enum DeviceType { Unknown, Handheld, Console, Desktop }
+public enum DeviceType { Handheld, Desktop }
 
-public enum RuntimePlatform { WindowsPlayer, OSXPlayer, LinuxPlayer, Android, IPhonePlayer }
+public enum RuntimePlatform { LinuxPlayer, Android }
 
-public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
-public enum KeyCode { None = 0, Escape = 27 }
+public enum KeyCode { Escape = 27 }
 
 // Device values are settable (a desktop by default); Engine.Reset restores the defaults.
 public static class Screen
@@ -151,13 +151,11 @@ public class WWW : CustomYieldInstruction, IDisposable
 
     public WWW(string url)
     {
-        this.url = url;
         _frame = Engine.frameCount;
         if (Application.internetReachability == NetworkReachability.NotReachable)
             _error = "Cannot resolve destination host";
     }
 
-    public string url { get; }
     public bool isDone => Engine.frameCount > _frame;
     public string error => isDone ? _error : null;
     public override bool keepWaiting => !isDone;
@@ -212,7 +210,6 @@ public static class PlayerPrefs
 
     public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
     public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
-    public static bool HasKey(string key) => Get<object>(key, null) != null;
     public static void SetInt(string key, int value) => Change(v => v[key] = value);
     public static void SetString(string key, string value) => Change(v => v[key] = value ?? "");
     public static void DeleteAll() => Change(v => v.Clear());
@@ -226,18 +223,15 @@ public static class PlayerPrefs
 
 public static class Resources
 {
-    // A sprite (or texture) from '<path>.png' in the Resources folder beside the program;
-    // null when there is none.
+    // A sprite from '<path>.png' in the Resources folder beside the program; null when there is none.
     public static T Load<T>(string path) where T : Object
     {
         string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".png");
-        if (!File.Exists(file) || (typeof(T) != typeof(Sprite) && typeof(T) != typeof(Texture2D)))
+        if (!File.Exists(file) || typeof(T) != typeof(Sprite))
             return null;
         var texture = new Texture2D(2, 2) { name = Path.GetFileName(path) };
         if (!texture.LoadImage(File.ReadAllBytes(file)))
             return null;
-        if (typeof(T) == typeof(Texture2D))
-            return texture as T;
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         sprite.name = texture.name;
         return sprite as T;
@@ -255,57 +249,25 @@ public class Texture2D : Object
     public int width { get; private set; }
     public int height { get; private set; }
 
-    // Takes the size from a PNG's IHDR or a JPEG's SOF marker; false for anything else.
+    // Takes the size from a PNG's IHDR; false for anything else.
     public bool LoadImage(byte[] data)
     {
-        if (data == null)
+        if (data == null || data.Length < 24 || data[0] != 0x89 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G')
             return false;
-        if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-        {
-            width = BigEndian(data, 16, 4);
-            height = BigEndian(data, 20, 4);
-            return true;
-        }
-        if (data.Length < 4 || data[0] != 0xFF || data[1] != 0xD8)
-            return false;
-        int i = 2;
-        while (i + 9 < data.Length)
-        {
-            if (data[i] != 0xFF)
-                return false;
-            byte marker = data[i + 1];
-            if (marker == 0xFF)
-            {
-                i++;
-                continue;
-            }
-            if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-            {
-                height = BigEndian(data, i + 5, 2);
-                width = BigEndian(data, i + 7, 2);
-                return true;
-            }
-            i += 2 + BigEndian(data, i + 2, 2);
-        }
-        return false;
+        width = BigEndian(data, 16);
+        height = BigEndian(data, 20);
+        return true;
     }
 
-    private static int BigEndian(byte[] data, int at, int count)
-    {
-        int v = 0;
-        for (int k = 0; k < count; k++)
-            v = (v << 8) | data[at + k];
-        return v;
-    }
+    private static int BigEndian(byte[] data, int at) =>
+        (data[at] << 24) | (data[at + 1] << 16) | (data[at + 2] << 8) | data[at + 3];
 }
 
 public class Sprite : Object
 {
     public Texture2D texture { get; private set; }
-    public Rect rect { get; private set; }
 
-    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-        new Sprite { texture = texture, rect = rect };
+    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
 }
 
 // The first active, enabled camera is the main one.
@@ -326,10 +288,9 @@ public class Camera : Behaviour
 public class AudioSource : Behaviour
 {
     public float volume { get; set; } = 1;
-    public bool isPlaying { get; private set; }
 
-    public void PlayDelayed(float delay) => isPlaying = true;
-    public void Stop() => isPlaying = false;
+    public void PlayDelayed(float delay) { }
+    public void Stop() { }
 }
 
 public class AudioListener : Behaviour

@@ -1,6 +1,5 @@
 // Stand-in for the game engine (UnityEngine): plain, no rendering; written for this project.
 // The event system's components, event data and event triggers (no raycasting).
-using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -33,16 +32,13 @@ public class PointerEventData : BaseEventData
 
 public enum EventTriggerType
 {
-    PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll,
-    UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
+    PointerEnter, PointerExit, PointerClick, Select
 }
 
 public class EventTrigger : MonoBehaviour
 {
-    [Serializable]
     public class TriggerEvent : UnityEvent<BaseEventData> { }
 
-    [Serializable]
     public class Entry
     {
         public EventTriggerType eventID = EventTriggerType.PointerClick;

@@ -7,22 +7,19 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events;
 
-public delegate void UnityAction();
 public delegate void UnityAction<T0>(T0 arg0);
 public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 // A listener as the inspector stores it: a method name on a target object.
-[Serializable]
 public class PersistentCall
 {
     public Object target;
     public string methodName;
 }
 
-[Serializable]
 public abstract class UnityEventBase
 {
-    [SerializeField] private List<PersistentCall> _persistentCalls = new List<PersistentCall>();
+    private List<PersistentCall> _persistentCalls = new List<PersistentCall>();
 
     // The inspector's serialized listener: Invoke calls the named method (any access level) on
     // target, with the event's arguments when it takes them, none otherwise. Instantiate
@@ -56,22 +53,6 @@ public abstract class UnityEventBase
     }
 }
 
-[Serializable]
-public class UnityEvent : UnityEventBase
-{
-    [NonSerialized] private readonly List<UnityAction> _calls = new List<UnityAction>();
-
-    public void AddListener(UnityAction call) => _calls.Add(call);
-
-    public void Invoke()
-    {
-        InvokePersistent();
-        foreach (UnityAction call in _calls.ToArray())
-            call();
-    }
-}
-
-[Serializable]
 public class UnityEvent<T0> : UnityEventBase
 {
     [NonSerialized] private readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
@@ -86,7 +67,6 @@ public class UnityEvent<T0> : UnityEventBase
     }
 }
 
-[Serializable]
 public class UnityEvent<T0, T1> : UnityEventBase
 {
     [NonSerialized] private readonly List<UnityAction<T0, T1>> _calls = new List<UnityAction<T0, T1>>();

@@ -610,16 +610,6 @@ public static class Engine
         private readonly ConcurrentQueue<(SendOrPostCallback, object)> _queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
 
         public override void Post(SendOrPostCallback d, object state) => _queue.Enqueue((d, state));
-        public override SynchronizationContext CreateCopy() => this;
-
-        // Inline on the loop; queued (without waiting) from other threads.
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Current == this)
-                d(state);
-            else
-                _queue.Enqueue((d, state));
-        }
 
         // Runs what was queued before this call; later posts wait for the next frame.
         public void RunQueued()
@@ -636,7 +626,6 @@ public static class Engine
 public static class Time
 {
     public static float deltaTime => Engine.deltaTime;
-    public static float time => (float)Engine.time;
     public static int frameCount => Engine.frameCount;
 }
 

@@ -42,8 +42,6 @@ public sealed class GameObject : Object
     [NonSerialized] internal Transform _transform;
     [NonSerialized] internal bool _activeSelf = true, _pending, _prefab, _keep;
 
-    public GameObject() : this("New Game Object") { }
-
     public GameObject(string name, params Type[] components)
     {
         this.name = name;
@@ -123,7 +121,7 @@ public class Component : Object
 
 public class Behaviour : Component
 {
-    [SerializeField] private bool _enabled = true;
+    private bool _enabled = true;
 
     public bool enabled
     {
@@ -163,16 +161,15 @@ public class Transform : Component
 {
     [NonSerialized] internal Transform _parent;
     [NonSerialized] internal readonly List<Transform> _children = new List<Transform>();
-    [SerializeField] internal Vector3 _localPosition;
-    [SerializeField] internal Quaternion _localRotation = Quaternion.identity;
-    [SerializeField] internal Vector3 _localScale = Vector3.one;
+    internal Vector3 _localPosition;
+    internal Quaternion _localRotation = Quaternion.identity;
+    internal Vector3 _localScale = Vector3.one;
 
     public Transform parent => _parent;
     public int childCount => _children.Count;
     public Transform GetChild(int index) => _children[index];
 
     public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
-    public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
     public Vector3 localScale { get => _localScale; set => _localScale = value; }
 
     public Vector3 position
@@ -254,7 +251,7 @@ public class Transform : Component
 
 public class RectTransform : Transform
 {
-    [SerializeField] private Vector2 _sizeDelta = new Vector2(100, 100);
+    private Vector2 _sizeDelta = new Vector2(100, 100);
 
     public Vector2 sizeDelta { get => _sizeDelta; set => _sizeDelta = value; }
 
@@ -279,7 +276,6 @@ public sealed class RequireComponent : Attribute
 [AttributeUsage(AttributeTargets.Class)]
 public sealed class AddComponentMenu : Attribute
 {
-    public AddComponentMenu(string menuName) { }
     public AddComponentMenu(string menuName, int order) { }
 }
 

@@ -13,7 +13,6 @@ namespace PureMVC.Interfaces
     public interface IMediator
     {
         string MediatorName { get; }
-        object ViewComponent { get; set; }
         IList<string> ListNotificationInterests();
         void HandleNotification(INotification notification);
     }

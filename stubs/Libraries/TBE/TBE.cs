@@ -17,14 +17,7 @@ namespace TBE
         public float offFocusLevel = 1f;
 
         public PlayState playState { get; private set; }
-        public bool focusEnabled { get; private set; }
-        public bool followListener { get; private set; }
-
-        public void enableFocus(bool enable, bool followListener)
-        {
-            focusEnabled = enable;
-            this.followListener = followListener;
-        }
+        public void enableFocus(bool enable, bool followListener) { }
 
         public void play()
         {
