@@ -22,7 +22,6 @@ public static class Program
         WebRequest.DefaultWebProxy = new WebProxy(server.ProxyAddress);
 
         Application.persistentDataPath = Path.Combine(AppContext.BaseDirectory, "data");
-        Directory.CreateDirectory(Application.persistentDataPath);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         Scenes.Register();

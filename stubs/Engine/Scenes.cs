@@ -2,7 +2,6 @@
 // Scenes: loaded by the loop (Loop.cs) at the start of the next frame.
 namespace UnityEngine.SceneManagement;
 
-// A load happens at the start of the next frame.
 public static class SceneManager
 {
     public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);

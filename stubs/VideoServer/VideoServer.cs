@@ -161,8 +161,6 @@ public class VideoServer : IDisposable
         {
             case ".json": return "application/json";
             case ".png": return "image/png";
-            case ".jpg":
-            case ".jpeg": return "image/jpeg";
             case ".mp4": return "video/mp4";
             default: return "application/octet-stream";
         }

@@ -17,6 +17,7 @@ namespace TBE
         public float offFocusLevel = 1f;
 
         public PlayState playState { get; private set; }
+
         public void enableFocus(bool enable, bool followListener) { }
 
         public void play()
