@@ -90,7 +90,7 @@ public class AboutView : BaseView
 	{
 		followScroll();
 		
-		if ( Input.GetKey(KeyCode.Escape) )
+		if ( Input.GetKeyDown(KeyCode.Escape) )
 			_androidBackButtonPressed();
 	}
 	
@@ -155,7 +155,7 @@ public class AboutView : BaseView
         
         // Returns -1 when the press is not over a link; only link ids listed below open a page,
         // others are ignored.
-        int linkIndex = TMP_TextUtilities.FindNearestLink( pTextMeshPro, pData.position, pData.pressEventCamera );
+        int linkIndex = TMP_TextUtilities.FindIntersectingLink( pTextMeshPro, pData.position, pData.pressEventCamera );
         if (linkIndex != -1)
         {
             TMP_LinkInfo linkInfo = pTextMeshPro.textInfo.linkInfo[linkIndex];

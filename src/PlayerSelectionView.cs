@@ -105,7 +105,7 @@ public class PlayerSelectionView : BaseView
 			mediator.requestSceneLoad("PanoVideoScene");
 		}
 
-		if(Input.GetKey(KeyCode.Escape))
+		if(Input.GetKeyDown(KeyCode.Escape))
 		{
 			_androidBackButtonPressed();
 		}
@@ -327,8 +327,7 @@ public class PlayerSelectionView : BaseView
 	}
 
 	/// <summary>
-	/// Ignored while a fade is running, so repeated Escape frames from GetKey cannot start
-	/// overlapping transitions.
+	/// Ignored while a fade is running, so a back press cannot start overlapping transitions.
 	/// </summary>
 	protected void _androidBackButtonPressed()
 	{
@@ -531,8 +530,7 @@ public class PlayerSelectionView : BaseView
 	protected void _hideDownloadGroup()
 	{
 		waitingForDownload.interactable = false;
-		// This fades to 1, not 0.
-		waitingForDownload.DOFade(1.0f,tweenTime).OnComplete(
+		waitingForDownload.DOFade(0.0f,tweenTime).OnComplete(
 																delegate 
 																{
 																	waitingForDownload.blocksRaycasts = false;

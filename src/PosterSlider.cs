@@ -39,7 +39,7 @@ public class PosterSlider : MonoBehaviour {
 		// Cells take the viewport height with a 0.657 aspect, for example 600 high gives about 394
 		// wide.
 		_posterContent.GetComponent<GridLayoutGroup>().cellSize = new Vector2(h*0.657f, h);
-		_posterWidth = _posters[0].selfRect.rect.width;
+		_posterWidth = _posterContent.GetComponent<GridLayoutGroup>().cellSize.x;
 		// Content is hidden until tweenInPosters shows it.
 		_posterContent.gameObject.SetActive(false);
 		

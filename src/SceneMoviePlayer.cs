@@ -56,7 +56,6 @@ public class SceneMoviePlayer : BaseViewComponent
         if (_videoHasBeenSetup)
         {
             mediaPlayer.Play();
-            mediator.notifyVideoHasStarted();
         }
     }
 

@@ -30,7 +30,9 @@ public class SpriteFlickerEffect : MonoBehaviour {
 
 	private void OnEnable()
 	{
-		_reset();
+		// Only a flicker cut short by a disable is reset, so the first enable keeps Awake's delay.
+		if(_isFlickering)
+			_reset();
 	}
 
 		//protected methods

@@ -95,7 +95,11 @@ public class URLVideoManager : MonoBehaviour
     {
         get
         {
-            if (_currentPlayerData == _player2Data)
+            if (_currentPlayerData == _player1Data)
+            {
+                return 1;
+            }
+            else if (_currentPlayerData == _player2Data)
             {
                 return 2;
             }
@@ -364,7 +368,7 @@ public class URLVideoManager : MonoBehaviour
                     chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EntireChain;
                     chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
                     chain.ChainPolicy.UrlRetrievalTimeout = new TimeSpan(0, 1, 0);
-                    chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllFlags;
+                    chain.ChainPolicy.VerificationFlags = X509VerificationFlags.NoFlag;
                     bool chainIsValid = chain.Build((X509Certificate2)certificate);
                     if (!chainIsValid)
                     {

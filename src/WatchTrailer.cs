@@ -45,6 +45,7 @@ public class WatchTrailer : BaseView
 		{
 			_initStarted = true;
 			_isConnected = false;
+			_loadingImage.sprite = loadingSprite;
 
 			_bgImage.DOFade(1.0f,tweenTime);
 			_loadingImage.GetComponent<CanvasGroup>().DOFade(1.0f,0.25f);

@@ -136,8 +136,8 @@ public class WatcherSelectionView : BaseView
 		RectTransform w;
 		WatcherSelectorButton button;
 		// At least 10 buttons are made, repeating entries through i % dataCount: 3 videos give
-		// 0,1,2,0,1,2,... Zero entries would divide by zero.
-		int maxVideos = (dataCount < 10) ? 10 : dataCount;
+		// 0,1,2,0,1,2,... Zero entries make no buttons.
+		int maxVideos = (dataCount > 0 && dataCount < 10) ? 10 : dataCount;
 		for(int i = 0;i < maxVideos;++i)
 		{
 			w = (RectTransform)Instantiate(buttonPrefab, new Vector3(0.0f,0.0f,0.0f), Quaternion.identity);
@@ -164,11 +164,14 @@ public class WatcherSelectionView : BaseView
 		_videoCanvas.alpha = 1.0f;
 		// Touches are enabled only after the last button lands; with no buttons lastTween stays
 		// null.
-		lastTween.OnComplete(
-			delegate
-			{
-				_videoCanvas.blocksRaycasts = true;
-			});
+		if(lastTween != null)
+		{
+			lastTween.OnComplete(
+				delegate
+				{
+					_videoCanvas.blocksRaycasts = true;
+				});
+		}
 	}
 
 	//BASE VIEW FUNCTIONS

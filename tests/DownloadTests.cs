@@ -1,5 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Net.Security;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
 using Xunit;
 
@@ -38,5 +42,18 @@ public class DownloadTests : GameTest
         Assert.False(URLVideoManager.instance.fileTracker.checkIfFileComplete("watcher2.png"));
         Assert.True(URLVideoManager.instance.fileTracker.checkIfFileComplete("watcher1.png"));
         Assert.False(URLVideoManager.instance.isDownloading);
+    }
+
+    [Fact]
+    public void ACertificateThatDoesNotChainToATrustedRootIsRefused()
+    {
+        Play.Start();
+        using RSA key = RSA.Create(2048);
+        using X509Certificate2 certificate = new CertificateRequest("CN=downloads.example", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+        using X509Chain chain = new X509Chain();
+        chain.Build(certificate);
+
+        Assert.False(URLVideoManager.instance.MyRemoteCertificateValidationCallback(null, certificate, chain, SslPolicyErrors.RemoteCertificateChainErrors));
     }
 }

@@ -94,11 +94,14 @@ public class HomeTests : GameTest
         Assert.True(Play.Until(() => about.currentSubview == nerve && !film.gameObject.activeSelf));
         Assert.Same(about.selectedTabSprite, aboutTab.sprite);
 
-        // Exit steps back from the posters, and leaves the view from a tab.
+        // Exit (a held back key counts once) steps back from the posters, and leaves the view
+        // from a tab.
         about.onPostersPressed();
         Assert.True(Play.Until(() => about.currentSubview.name == "Posters"));
-        about.onExitPressed();
-        Assert.True(Play.Until(() => about.currentSubview == nerve));
+        Input.heldKeys.Add(KeyCode.Escape);
+        Play.For(1);
+        Input.heldKeys.Clear();
+        Assert.True(about.currentSubview == nerve && about.isInFocus);
         Play.For(0.5f);
         about.onExitPressed();
         Assert.True(Play.Until(() => homeShown(home) && !about.gameObject.activeSelf));

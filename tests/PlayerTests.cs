@@ -102,5 +102,11 @@ public class PlayerTests : GameTest
         }
         Play.For(1);
         Assert.Null(Play.Find<PanoVideoScene>());
+
+        // A held back key steps back to the overview once, and does not leave the view.
+        Input.heldKeys.Add(KeyCode.Escape);
+        Play.For(1);
+        Input.heldKeys.Clear();
+        Assert.True(view.isInFocus && view.secondDisplayGroup.alpha == 0);
     }
 }

@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
 using Xunit;
@@ -42,6 +44,19 @@ public class WatcherTests : GameTest
         Assert.True(Play.Until(() => player.transform.localScale.x == 0));
         Assert.False(media.IsPlaying);
         Assert.True(view.isInFocus);
+    }
+
+    [Fact]
+    public void AManifestWithoutWatcherVideosGivesAnEmptyGrid()
+    {
+        using VideoServer server = Play.ServeCopy(out string root);
+        string manifest = Path.Combine(root, "videos", "video_manifest_jul19.json");
+        File.WriteAllText(manifest, Regex.Replace(File.ReadAllText(manifest), @"""watcherVideos"": \[.*\]", @"""watcherVideos"": []", RegexOptions.Singleline));
+        Play.Start(server: server);
+        Assert.True(Play.Until(() => Play.Find<HomeView>() != null && Play.Find<HomeView>().isInFocus));
+
+        WatcherSelectionView view = Play.Open<WatcherSelectionView>("WatcherSelection", Play.Find<HomeView>().onWatcherPressed);
+        Assert.Empty(view.GetComponentsInChildren<WatcherSelectorButton>());
     }
 
     [Fact]

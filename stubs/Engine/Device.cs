@@ -99,14 +99,17 @@ public static class Application
 }
 
 // Input for a frame, set by the driver: mouseButtonDown and touchCount are cleared at the end
-// of each frame; heldKeys stays until the driver changes it.
+// of each frame; heldKeys stays until the driver changes it. A key is down in the first frame
+// that it is held.
 public static class Input
 {
     public static readonly HashSet<KeyCode> heldKeys = new HashSet<KeyCode>();
+    internal static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
     public static bool mouseButtonDown { get; set; }
     public static int touchCount { get; set; }
 
     public static bool GetKey(KeyCode key) => heldKeys.Contains(key);
+    public static bool GetKeyDown(KeyCode key) => heldKeys.Contains(key) && !heldLastFrame.Contains(key);
     public static bool GetMouseButtonDown(int button) => button == 0 && mouseButtonDown;
 }
 

@@ -94,6 +94,8 @@ public static class Engine
             }
             Input.mouseButtonDown = false;
             Input.touchCount = 0;
+            Input.heldLastFrame.Clear();
+            Input.heldLastFrame.UnionWith(Input.heldKeys);
         }
         finally
         {
@@ -118,6 +120,7 @@ public static class Engine
         _sceneLoadedBefore = false;
         time = deltaTime = 0;
         Input.heldKeys.Clear();
+        Input.heldLastFrame.Clear();
         Input.mouseButtonDown = false;
         Input.touchCount = 0;
         Screen.ResetDefaults();

@@ -79,7 +79,7 @@ namespace TMPro
         /// The index of the first link on the text line under the position, or -1. Lines are fontSize
         /// high, counted down from the top of the text's rect (its world y plus half its height).
         /// </summary>
-        public static int FindNearestLink(TextMeshProUGUI text, Vector3 position, Camera camera)
+        public static int FindIntersectingLink(TextMeshProUGUI text, Vector3 position, Camera camera)
         {
             if (text == null || text.fontSize <= 0f)
                 return -1;
