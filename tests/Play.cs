@@ -54,9 +54,9 @@ public static class Play
     }
 
     /// <summary>Starts the program and waits for the home scene with the Home view in focus.</summary>
-    public static HomeView StartToHome(bool newDevice = true)
+    public static HomeView StartToHome(bool newDevice = true, VideoServer server = null)
     {
-        Start(newDevice);
+        Start(newDevice, server: server);
         Assert.True(Until(() => Find<HomeView>() != null && Find<HomeView>().isInFocus && !Cover.gameObject.activeSelf));
         return Find<HomeView>();
     }

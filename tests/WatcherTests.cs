@@ -52,10 +52,9 @@ public class WatcherTests : GameTest
         using VideoServer server = Play.ServeCopy(out string root);
         string manifest = Path.Combine(root, "videos", "video_manifest_jul19.json");
         File.WriteAllText(manifest, Regex.Replace(File.ReadAllText(manifest), @"""watcherVideos"": \[.*\]", @"""watcherVideos"": []", RegexOptions.Singleline));
-        Play.Start(server: server);
-        Assert.True(Play.Until(() => Play.Find<HomeView>() != null && Play.Find<HomeView>().isInFocus));
+        HomeView home = Play.StartToHome(server: server);
 
-        WatcherSelectionView view = Play.Open<WatcherSelectionView>("WatcherSelection", Play.Find<HomeView>().onWatcherPressed);
+        WatcherSelectionView view = Play.Open<WatcherSelectionView>("WatcherSelection", home.onWatcherPressed);
         Assert.Empty(view.GetComponentsInChildren<WatcherSelectorButton>());
     }
 
