@@ -450,7 +450,7 @@ public class AboutView : BaseView
 		_canvas.DOFade( 1, tweenTime ).OnComplete(()=>{
 			_isTransitioning = false;
 			postViewPresented();
-		});;
+		});
 		return rectTrans.DOScale( 1, tweenTime );
 	}
 	

@@ -18,7 +18,7 @@ public class BaseViewComponent : MonoBehaviour {
 	protected BaseMediator _createMediator<T>( string name ) where T:BaseMediator, new()
 	{
 	
-		BaseMediator mediator = (T)(object)Facade.Instance.RetrieveMediator( name );
+		BaseMediator mediator = (T)Facade.Instance.RetrieveMediator( name );
 		if ( mediator == null )
 		{
 			mediator = new T();

@@ -128,7 +128,7 @@ public class CoverView : BaseView
 		{
 			_loadingPercent.text			= percent.ToString();
 			// Converts 0 to 100 into the 0 to 1 fill range, e.g. 40 becomes 0.4.
-			_loadingRing.fillAmount			= (float)percent / (float)100;
+			_loadingRing.fillAmount			= percent / 100.0f;
 			_lastLoadPercent				= percent;
 		}
 	}
@@ -154,7 +154,7 @@ public class CoverView : BaseView
 		if ( GlobalAppVariables.s_IsVREnabled )
 		{
 			nerveLogo.DOFade( 0, tweenTime );
-			tapStart.DOLocalMoveY( (float)tapStart.localPosition.y + _onLoadTweenDistance, tweenTime ).OnComplete(()=>{
+			tapStart.DOLocalMoveY( tapStart.localPosition.y + _onLoadTweenDistance, tweenTime ).OnComplete(()=>{
 				_isAwaitingInput = true;
 			});
 		}

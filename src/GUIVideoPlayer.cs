@@ -207,6 +207,6 @@ public class GUIVideoPlayer : BaseViewComponent {
 	}
 
 	public GUIVideoMediator mediator {
-		get	{ return ((GUIVideoMediator) _mediator); }
+		get	{ return (GUIVideoMediator)_mediator; }
 	}
 }

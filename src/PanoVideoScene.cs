@@ -39,9 +39,9 @@ public class PanoVideoScene : BaseViewComponent {
 		// The VR and touch layouts are separate prefabs, so the flag must already be set before
 		// this scene wakes.
 		if(GlobalAppVariables.s_IsVREnabled)
-			ui = Instantiate(_vrUI, new Vector3(0, 0, 0), Quaternion.identity) as Transform;
+			ui = Instantiate(_vrUI, new Vector3(0, 0, 0), Quaternion.identity);
 		else
-			ui = Instantiate(_360UI, new Vector3(0, 0, 0), Quaternion.identity) as Transform;
+			ui = Instantiate(_360UI, new Vector3(0, 0, 0), Quaternion.identity);
 
 		_videoUI = ui.transform.GetComponent<VideoUI>();
 
@@ -56,7 +56,7 @@ public class PanoVideoScene : BaseViewComponent {
 		_mediator = this._createMediator<PanoVideoMediator>(MEDIATOR_NAME);
 		// The media player lives on the sphere's second child; events are hooked before the path
 		// is set so ReadyToPlay and FirstFrameReady are not missed.
-		_mediaPlayer = (_360sphere.GetChild(1)).GetComponent<RenderHeads.Media.AVProVideo.MediaPlayer>();
+		_mediaPlayer = _360sphere.GetChild(1).GetComponent<RenderHeads.Media.AVProVideo.MediaPlayer>();
 		_mediaPlayer.Events.AddListener(mediaPlayerEvent);
 		_mediaPlayer.m_VideoPath = URLVideoManager.cachePath + mediator.getVideoFileName();
 		_mediaPlayer.m_VideoLocation = RenderHeads.Media.AVProVideo.MediaPlayer.FileLocation.AbsolutePathOrURL;

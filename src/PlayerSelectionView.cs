@@ -259,7 +259,7 @@ public class PlayerSelectionView : BaseView
 				// Sizes can be 0 before headers arrive; skipping avoids dividing by zero.
 				if(total != 0)
 				{
-					int progress = ((int)((received / total) * 100.0f));
+					int progress = (int)(received / total * 100.0f);
 					updateDownloadProgress(progress);
 				}
 
@@ -433,7 +433,7 @@ public class PlayerSelectionView : BaseView
 		// 100.
 		if(_viewInFocus && _lastProgressPercent < progress)
 		{
-			downloadPercentRing.fillAmount = (progress / 100.0f);
+			downloadPercentRing.fillAmount = progress / 100.0f;
 			downloadPercentLabel.text = progress.ToString();
 			_lastProgressPercent = progress;
 		}

@@ -9,7 +9,7 @@ public static class SpriteUtil
 	public static Sprite convertToSprite(string texturePath)
 	{
 		Texture2D tex = null;
-		if (System.IO.File.Exists(texturePath))
+		if (File.Exists(texturePath))
 		{
 			var fileData = File.ReadAllBytes(texturePath);
 			// The 2x2 size is a placeholder; LoadImage resizes the texture to the image.
@@ -29,7 +29,7 @@ public static class SpriteUtil
 	public static Sprite convertToSpriteFromCoords(Texture2D texture, int x, int y, int maxX, int maxY)
 	{
 		if (texture!=null)
-			return Sprite.Create(texture, new Rect((float)x, (float)y, (float)maxX, (float)maxY), new Vector2(0.5f, 0.5f));
+			return Sprite.Create(texture, new Rect(x, y, maxX, maxY), new Vector2(0.5f, 0.5f));
 			return null;
 	}
 }

@@ -134,8 +134,7 @@ public class URLVideoManager : MonoBehaviour
         {
             instance = this;
             DontDestroyOnLoad(this.gameObject);
-            ServicePointManager.ServerCertificateValidationCallback = 
-                new RemoteCertificateValidationCallback(MyRemoteCertificateValidationCallback);
+            ServicePointManager.ServerCertificateValidationCallback = MyRemoteCertificateValidationCallback;
         }
         else if (instance != this)
         {
@@ -350,7 +349,7 @@ public class URLVideoManager : MonoBehaviour
         mediator.requestInternetTest();
     }
 
-    public bool MyRemoteCertificateValidationCallback(System.Object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+    public bool MyRemoteCertificateValidationCallback(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
     {
         bool isOk = true;
         // If there are errors in the certificate chain,

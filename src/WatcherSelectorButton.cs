@@ -62,7 +62,7 @@ public class WatcherSelectorButton : Button {
 		watcherView.setAsSelected(this);
 	}
 
-	public DG.Tweening.Tween tweenIntoPosition(float tweenTime)
+	public Tween tweenIntoPosition(float tweenTime)
 	{
 		// The current position is saved as the target, then the button starts 1000 units to the
 		// right and slides back in.
