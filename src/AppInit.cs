@@ -27,7 +27,6 @@ public class AppInit : MonoBehaviour {
 		{
 
 			using(AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-			using(AndroidJavaClass jclass = new AndroidJavaClass("android.util.DisplayMetrics"))
 			using(AndroidJavaObject metrics = new AndroidJavaObject("android.util.DisplayMetrics"))
 			using(AndroidJavaObject activity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
 			using(AndroidJavaObject windowManager = activity.Call<AndroidJavaObject>("getWindowManager"))

@@ -43,7 +43,7 @@ public class PanoVideoScene : BaseViewComponent {
 		else
 			ui = Instantiate(_360UI, new Vector3(0, 0, 0), Quaternion.identity);
 
-		_videoUI = ui.transform.GetComponent<VideoUI>();
+		_videoUI = ui.GetComponent<VideoUI>();
 
 		//do not destroy cardboard, just set reference to it
 		_updateCardboardVRState();
@@ -53,7 +53,7 @@ public class PanoVideoScene : BaseViewComponent {
 		_autoPlay = false;
 
 		//video fields are set by restoring state data
-		_mediator = this._createMediator<PanoVideoMediator>(MEDIATOR_NAME);
+		_mediator = _createMediator<PanoVideoMediator>(MEDIATOR_NAME);
 		// The media player lives on the sphere's second child; events are hooked before the path
 		// is set so ReadyToPlay and FirstFrameReady are not missed.
 		_mediaPlayer = _360sphere.GetChild(1).GetComponent<RenderHeads.Media.AVProVideo.MediaPlayer>();

@@ -417,7 +417,6 @@ public class URLVideoManager : MonoBehaviour
                 {
                     deleteFile(task.localPath);
                 }
-                task = null;
             }
         }
     }

@@ -50,14 +50,11 @@ public class VRInteractableScript : MonoBehaviour {
 
     void Start()
     {
-        // relocate to optimal disance from camera
+        // relocate to optimal distance from camera
 
         if (sphericalOrientation)
         {
-            Vector3 _optimalVec = transform.position.normalized;
-            _optimalVec *= _optimalDistance;
-
-            transform.position = _optimalVec;
+            transform.position = transform.position.normalized * _optimalDistance;
 
             // LookRotation aims at the camera; the extra 180° turn about Y makes the front face
             // the viewer.

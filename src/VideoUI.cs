@@ -41,7 +41,7 @@ public class VideoUI : BaseViewComponent {
 	
 	private void Start()
 	{
-		_mediator = this._createMediator<VideoUIMediator>(MEDIATOR_NAME);
+		_mediator = _createMediator<VideoUIMediator>(MEDIATOR_NAME);
 
 		//change the video for the Mystery Skater
 		if (mediator.currentPlayer == 3)

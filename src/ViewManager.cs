@@ -186,6 +186,5 @@ public class ViewManager : BaseViewComponent
         pNewAudio.DOFade(_defaultAudioLevel, 0.5f).OnComplete(() => {
             _currentAudio = pNewAudio;
         });
-        return;
     }
 }

@@ -30,7 +30,7 @@ public class WatcherSelectorButton : Button {
 
 	public void updateStartPosition()
 	{
-		_startPos = new Vector3(rootTrans.localPosition.x, rootTrans.localPosition.y, rootTrans.localPosition.z);
+		_startPos = rootTrans.localPosition;
 	}
 	
 
