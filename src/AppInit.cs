@@ -33,14 +33,14 @@ public class AppInit : MonoBehaviour {
 			using(AndroidJavaObject defaultDisplay = windowManager.Call<AndroidJavaObject>("getDefaultDisplay"))
 			{
 				defaultDisplay.Call("getMetrics", metrics);
-				float inNumberY = metrics.Get<int>("heightPixels");
-				float inNumberX = metrics.Get<int>("widthPixels");
+				float pixelsY = metrics.Get<int>("heightPixels");
+				float pixelsX = metrics.Get<int>("widthPixels");
 				float dpiX = metrics.Get<float>("xdpi");
 				float dpiY = metrics.Get<float>("ydpi");
 				// Physical size is pixels divided by DPI, for example 1920 px at 400 dpi is 4.8
 				// in.
-				float inchesY = inNumberY / dpiY;
-				float inchesX = inNumberX / dpiX;
+				float inchesY = pixelsY / dpiY;
+				float inchesX = pixelsX / dpiX;
 
 
 				// A screen counts as large only when it is at least 5 in wide and 3 in tall.

@@ -89,10 +89,10 @@ public class GUIVideoPlayer : BaseViewComponent {
 		mediator.requestVideoLoad(videoPath);
 	}
 
-	public void requestVideoStream(string _videoName)
+	public void requestVideoStream(string videoName)
 	{
 		_videoTarget.CurrentMediaPlayer.m_VideoLocation = MediaPlayer.FileLocation.AbsolutePathOrURL;
-		mediator.requestVideoLoad(_videoName);
+		mediator.requestVideoLoad(videoName);
 	}
 
 	public void requestVideoStop()

@@ -224,12 +224,12 @@ public class PanoVideoScene : BaseViewComponent {
 	{
 		// Only the first EventSystem is switched; gaze input is used in VR and pointer input
 		// otherwise, and never both.
-		EventSystem[] _eventSystems = UnityEngine.Object.FindObjectsOfType<EventSystem>();
+		EventSystem[] eventSystems = UnityEngine.Object.FindObjectsOfType<EventSystem>();
 
-		if(_eventSystems.Length > 0)
+		if(eventSystems.Length > 0)
 		{
-			_eventSystems[0].transform.GetComponent<GazeInputModule>().enabled = GlobalAppVariables.s_IsVREnabled;
-			_eventSystems[0].transform.GetComponent<PointerInputModule>().enabled = !GlobalAppVariables.s_IsVREnabled;
+			eventSystems[0].transform.GetComponent<GazeInputModule>().enabled = GlobalAppVariables.s_IsVREnabled;
+			eventSystems[0].transform.GetComponent<PointerInputModule>().enabled = !GlobalAppVariables.s_IsVREnabled;
 		}
 	}
 

@@ -111,11 +111,10 @@ public class PlayerSelectionView : BaseView
 		}
 	}
 
-	void OnApplicationFocus(bool isOutOfFocus)
+	void OnApplicationFocus(bool hasFocus)
 	{
-		// The parameter is true when the app regains focus, despite its name; returning to the app
-		// mid-download cancels that download.
-		if(!isOutOfFocus)
+		// Losing focus mid-download cancels that download.
+		if(!hasFocus)
 		{
 			if(_waitingOnPlayerDownload)
 			{

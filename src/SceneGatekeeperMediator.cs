@@ -34,10 +34,10 @@ public class SceneGatekeeperMediator : BaseMediator
         switch (pNotification.Name)
         {
             case "loadSceneByName":
-                string cast = pNotification.Body as string;
-                if (cast != null)
+                string sceneName = pNotification.Body as string;
+                if (sceneName != null)
                 {
-                    sceneGatekeeper.setSceneToLoad(cast);
+                    sceneGatekeeper.setSceneToLoad(sceneName);
                 }
                 break;
             case "uiCoverVisible":

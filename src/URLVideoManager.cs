@@ -134,7 +134,7 @@ public class URLVideoManager : MonoBehaviour
         {
             instance = this;
             DontDestroyOnLoad(this.gameObject);
-            ServicePointManager.ServerCertificateValidationCallback = MyRemoteCertificateValidationCallback;
+            ServicePointManager.ServerCertificateValidationCallback = validateServerCertificate;
         }
         else if (instance != this)
         {
@@ -349,7 +349,7 @@ public class URLVideoManager : MonoBehaviour
         mediator.requestInternetTest();
     }
 
-    public bool MyRemoteCertificateValidationCallback(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+    public bool validateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
     {
         bool isOk = true;
         // If there are errors in the certificate chain,

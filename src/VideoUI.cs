@@ -7,7 +7,7 @@ using DG.Tweening;
 public class VideoUI : BaseViewComponent {
 	protected const string MEDIATOR_NAME = "VideoUIMediator";
 	protected RectTransform _pauseBtn;
-	protected Text _textSprite;
+	protected Text _timerText;
  	protected TextMesh _textMeshFront;
 	protected TextMesh _textMeshRear;
 	public Transform hiddenUITransform;
@@ -30,7 +30,7 @@ public class VideoUI : BaseViewComponent {
 		if(!GlobalAppVariables.s_IsVREnabled)
 		{
 			_pauseBtn = transform.Find("PauseButton") as RectTransform;
-			_textSprite = dareTransform.Find("Timer").GetComponent<Text>();
+			_timerText = dareTransform.Find("Timer").GetComponent<Text>();
 		}
 		else
 		{
@@ -270,7 +270,7 @@ public class VideoUI : BaseViewComponent {
 			
 			//update the UI
 			if(!GlobalAppVariables.s_IsVREnabled) {
-				_textSprite.text = secondsString;
+				_timerText.text = secondsString;
 			} else {
 				_textMeshFront.text = secondsString;
 				_textMeshRear.text = secondsString;

@@ -54,6 +54,6 @@ public class DownloadTests : GameTest
         using X509Chain chain = new X509Chain();
         chain.Build(certificate);
 
-        Assert.False(URLVideoManager.instance.MyRemoteCertificateValidationCallback(null, certificate, chain, SslPolicyErrors.RemoteCertificateChainErrors));
+        Assert.False(URLVideoManager.instance.validateServerCertificate(null, certificate, chain, SslPolicyErrors.RemoteCertificateChainErrors));
     }
 }
