@@ -61,7 +61,7 @@ public class CoverView : BaseView
 	{
 		// Keeps the cover drawn above UI added by the new scene.
 		transform.SetAsLastSibling();
-		loadingIcon.GetComponent<CanvasGroup>().DOFade( 0, 0.3f );
+		loadingIcon.GetComponent<CanvasGroup>().DOFade( 0, tweenTime );
 		
 		// Lower scene indices hide the cover on their own; others wait for showTapToStartMessage
 		// or the start button.
@@ -218,7 +218,7 @@ public class CoverView : BaseView
 		// Drops the button by the tween distance, then slides it back up to where it was.
 		startBtn.localPosition		= new Vector2( startBtn.localPosition.x, startBtn.localPosition.y - _onLoadTweenDistance );
 		
-		startBtn.DOLocalMoveY( startBtn.localPosition.y + _onLoadTweenDistance, 0.3f );
+		startBtn.DOLocalMoveY( startBtn.localPosition.y + _onLoadTweenDistance, tweenTime );
 	}
 	
 	//***********************************************************************

@@ -99,16 +99,16 @@ public class PosterSlider : MonoBehaviour {
 		// The carousel always reopens on the third poster, so at least three posters are required.
 		_slidePosition = 2;
 		_posters[_slidePosition].setOverlayVisible(false);
-		_leftButton.DOAnchorPosX(0, 0.3f);
-		_rightButton.DOAnchorPosX(-_sliderButtonWidth, 0.3f);
+		_leftButton.DOAnchorPosX(0, BaseView.tweenTime);
+		_rightButton.DOAnchorPosX(-_sliderButtonWidth, BaseView.tweenTime);
 		_posterContent.gameObject.SetActive(true);
 	}
 	
 	public void tweenOutPosters()
 	{
-		_leftButton.DOAnchorPosX(-_sliderButtonWidth, 0.3f);
+		_leftButton.DOAnchorPosX(-_sliderButtonWidth, BaseView.tweenTime);
 
-		_rightButton.DOAnchorPosX(0, 0.3f)
+		_rightButton.DOAnchorPosX(0, BaseView.tweenTime)
 			.OnComplete(()=>
 			{
 				_posterContent.gameObject.SetActive(false);

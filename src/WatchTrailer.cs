@@ -99,7 +99,7 @@ public class WatchTrailer : BaseView
 	{
 		_youtubeVideo.noConnection();
 		_loadingImage.sprite = noConnectionSprite;
-		_loadingImage.GetComponent<CanvasGroup>().DOFade(1.0f,0.3f);
+		_loadingImage.GetComponent<CanvasGroup>().DOFade(1.0f,tweenTime);
 	}
 
 	protected IEnumerator _testInternet()
