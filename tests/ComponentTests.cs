@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 12, 14 and 15: components that a scene of the program can carry on their own.</summary>
+/// <summary>Components that a scene of the program can carry on their own.</summary>
 public class ComponentTests : GameTest
 {
     [Fact]

@@ -7,7 +7,7 @@ using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules of the start-up downloads (job 3) that the other jobs rest on.</summary>
+/// <summary>The rules of the start-up downloads that the rest of the program rests on.</summary>
 public class DownloadTests : GameTest
 {
     [Fact]

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 5 to 8: the home menu, the About screen, the poster carousel and the trailer.</summary>
+/// <summary>The home menu, the About screen, the poster carousel and the trailer.</summary>
 public class HomeTests : GameTest
 {
     static bool near(float value, float target)

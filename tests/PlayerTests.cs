@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 9: choosing a player, downloading its video and loading the video scene.</summary>
+/// <summary>Choosing a player, downloading its video and loading the video scene.</summary>
 public class PlayerTests : GameTest
 {
     public static PlayerSelectionView OpenPlayerSelection()

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 to 4: start-up, the connection test, the start-up downloads and scene loads.</summary>
+/// <summary>Start-up, the connection test, the start-up downloads and scene loads.</summary>
 public class StartupTests : GameTest
 {
     [Fact]

@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 10 and 13: 360 and VR playback, the dare, the pause UI and gaze select.</summary>
+/// <summary>360 and VR playback, the dare, the pause UI and gaze select.</summary>
 public class VideoSceneTests : GameTest
 {
     static MediaPlayer video(PanoVideoScene scene)

@@ -5,7 +5,7 @@ using RenderHeads.Media.AVProVideo;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 11: the grid of watcher videos and the watcher-video player.</summary>
+/// <summary>The grid of watcher videos and the watcher-video player.</summary>
 public class WatcherTests : GameTest
 {
     [Fact]
